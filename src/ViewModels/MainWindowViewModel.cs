@@ -178,6 +178,8 @@ internal class MainWindowViewModel : ObservableObject, ILogger
         try
         {
             var serialManager = _serviceProvider.GetRequiredService<SerialManager>();
+            serialManager.SetLogger(this);
+            serialManager.StringReceived += s => RecvString = s;
 
             if (serialManager.Open())
                 Info = $"{Config.Inst.App.Port} / {Config.Inst.App.BaudRate} open success";

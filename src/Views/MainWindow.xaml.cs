@@ -90,6 +90,7 @@ public partial class MainWindow : Window
     /// <summary>
     /// Two clicks within the system double-click time toggle maximize; otherwise a left press drags
     /// the window. Example: with a 500 ms setting, a click 300 ms after the last one maximizes.
+    /// A pair that toggled is forgotten, so a third quick click starts a new pair.
     /// </summary>
     private void TitleBar_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
@@ -105,6 +106,7 @@ public partial class MainWindow : Window
             {
                 vm.TitleBarCommand.Execute("MAXIMIZE");
             }
+            _lastClickTime = DateTime.MinValue;
             return;
         }
 

@@ -7,7 +7,6 @@ using MotorSimulator.Managers;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -53,9 +52,7 @@ internal class MainWindowViewModel : ObservableObject, ILogger
     /// </summary>
     private void FileCommand_Function(string para)
     {
-        var p = para.ToLower();
-
-        switch (p)
+        switch (para.ToLower())
         {
             case "send":
                 SendFile();
@@ -98,14 +95,12 @@ internal class MainWindowViewModel : ObservableObject, ILogger
 
         // 1) 내부 문자열 읽기
         TextRange range = new TextRange(rtb.Document.ContentStart, rtb.Document.ContentEnd);
-        var builder = new StringBuilder();
-        builder.Append(range.Text);
 
         // 2) 암호화
         int keyIndex = new Random().Next(0, 10);
         // The text is encrypted with the AES helper first, then that result with the Triple DES
         // helper.
-        var encryptedString = TripleDESEncryptionHelper.Encrypt(AesEncryptionHelper.Encrypt(builder.ToString(), keyIndex));
+        var encryptedString = TripleDESEncryptionHelper.Encrypt(AesEncryptionHelper.Encrypt(range.Text, keyIndex));
         Log(string.Format("[S] Key: {0}, Length: {1}", keyIndex, encryptedString.Length));
 
         // 3) 전송

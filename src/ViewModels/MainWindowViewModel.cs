@@ -148,7 +148,7 @@ internal class MainWindowViewModel : ObservableObject, ILogger
 
         // The toast timer ticks every 100 ms; ShowMessage sets how long the toast stays up.
         _appMessageTimer = new DispatcherTimer();
-        _appMessageTimer.Interval = TimeSpan.FromMilliseconds(100);
+        _appMessageTimer.Interval = TimeSpan.FromMilliseconds(Tick_100);
         _appMessageTimer.Tick += AppMessageTimer_Tick;
 
         TitleBarCommand = new RelayCommand<string>(TitleBarCommand_Function);
